@@ -1,6 +1,3 @@
-using System.Security;
-using System.Windows.Forms;
-
 /// <summary>
 /// Declaration order matches the dither list in the dialog, so a value's number equals the combo
 /// box index stored in the settings record.

@@ -7,9 +7,6 @@ namespace CrtImplementationDetails
     using System.Runtime.ConstrainedExecution;
     using System.Runtime.CompilerServices;
     using System.Security;
-    using System.Security.Permissions;
-    using System.Security.Cryptography;
-    using System.Security.Policy;
 
     /// <summary>
     /// Stack of cleanup handlers run once when the AppDomain unloads or the process exits.
