@@ -135,7 +135,7 @@ namespace CrtImplementationDetails
             // Missing exceptions print as empty sections rather than failing.
             string str = (this.InnerException != null) ? this.InnerException.ToString() : string.Empty;
             string str2 = (this.NestedException != null) ? this.NestedException.ToString() : string.Empty;
-            return string.Format("\n{0}: {1}\n--- Start of primary exception ---\n{2}\n--- End of primary exception ---\n\n--- Start of nested exception ---\n{3}\n--- End of nested exception ---\n", new object[] { base.GetType(), (this.Message != null) ? this.Message : string.Empty, str, (str2 != null) ? str2 : string.Empty });
+            return string.Format(formatString, base.GetType(), (this.Message != null) ? this.Message : string.Empty, str, (str2 != null) ? str2 : string.Empty);
         }
 
         public Exception NestedException
