@@ -338,7 +338,7 @@ namespace AGifExport
                 Byte value_r = *((Byte*)this.iConfig + 20);
                 Byte value_g = *((Byte*)this.iConfig + 21);
                 Byte value_b = *((Byte*)this.iConfig + 22);
-                this.colorDialogTransparent.Color = Color.FromArgb((int)value_a, (int)value_r, (int)value_g, (int)value_b);
+                this.colorDialogTransparent.Color = Color.FromArgb(value_a, value_r, value_g, value_b);
             }
             Color transparentcolor = this.colorDialogTransparent.Color;
             // The button text colour previews the chosen transparent colour.
