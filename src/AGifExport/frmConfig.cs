@@ -340,9 +340,8 @@ namespace AGifExport
                 Byte value_b = *((Byte*)this.iConfig + 22);
                 this.colorDialogTransparent.Color = Color.FromArgb(value_a, value_r, value_g, value_b);
             }
-            Color transparentcolor = this.colorDialogTransparent.Color;
             // The button text colour previews the chosen transparent colour.
-            this.btnColorSelect.ForeColor = transparentcolor;
+            this.btnColorSelect.ForeColor = this.colorDialogTransparent.Color;
         }
 
         private void lblloop_Click(object sender, EventArgs e)
@@ -499,8 +498,7 @@ namespace AGifExport
             // The dialog result is ignored; on cancel the dialog's Color keeps its previous value,
             // so the preview stays the same.
             this.colorDialogTransparent.ShowDialog();
-            Color transparentcolor = this.colorDialogTransparent.Color;
-            this.btnColorSelect.ForeColor = transparentcolor;
+            this.btnColorSelect.ForeColor = this.colorDialogTransparent.Color;
         }
     }
 }
